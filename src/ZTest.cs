@@ -749,7 +749,6 @@ namespace ZTest
 			// 
 			// ZTest
 			// 
-			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(408, 377);
 			this.Controls.Add(this.tabControl);
 			this.Controls.Add(this.statusBar);
