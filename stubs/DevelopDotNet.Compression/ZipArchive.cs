@@ -264,18 +264,24 @@ namespace DevelopDotNet.Compression
 
 		internal void Save()
 		{
-			_stream.SetLength( 0 );
-			using( Sz.ZipOutputStream output = new Sz.ZipOutputStream( _stream ) )
+			MemoryStream zip = new MemoryStream();
+			using( Sz.ZipOutputStream output = new Sz.ZipOutputStream( zip ) )
 			{
 				output.IsStreamOwner = false;
 				foreach( ZipEntry entry in _entries.List )
 				{
-					output.PutNextPassthroughEntry( (Sz.ZipEntry)entry.Header.Clone() );
+					// stored data is written as it is; deflated data passes through as it is stored
+					Sz.ZipEntry header = (Sz.ZipEntry)entry.Header.Clone();
+					if( header.CompressionMethod == Sz.CompressionMethod.Stored )
+						output.PutNextEntry( header );
+					else
+						output.PutNextPassthroughEntry( header );
 					output.Write( entry.Data, 0, entry.Data.Length );
-					output.CloseEntry();
 				}
 				output.SetComment( _comment );
 			}
+			_stream.SetLength( 0 );
+			zip.WriteTo( _stream );
 			_stream.Flush();
 		}
 
