@@ -49,7 +49,7 @@ namespace ZTest.Tests
 			Assert.Equal( "Default* Filtered HuffmanOnly ", strategies );
 			Assert.Equal( "Level: Default - Strategy: Default", status );
 			Assert.Equal( "Level: BestCompression - Strategy: Default", newStatus );
-			Assert.StartsWith( "ZTest 1.0", about );
+			Assert.Equal( "ZTest 1.0.0", about );
 			Assert.Empty( Application.OpenForms );
 		}
 	}

@@ -21,8 +21,8 @@ namespace ZTest.Tests
 
 		public void Dispose()
 		{
-			_bench.Dispose();
 			Directory.Delete( _folder, true );
+			_bench.Dispose();
 		}
 
 		private string In( string name )
