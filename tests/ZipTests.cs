@@ -89,6 +89,28 @@ namespace ZTest.Tests
 			};
 		}
 
+		// Makes a zip with another tool; each file entry holds its own name.
+		private string OtherZip( string file, DateTime modified, params string[] names )
+		{
+			using( Zip.ZipArchive zip = Zip.ZipFile.Open( In( file ), Zip.ZipArchiveMode.Create ) )
+			{
+				foreach( string name in names )
+				{
+					Zip.ZipArchiveEntry entry = zip.CreateEntry( name );
+					entry.LastWriteTime = modified;
+					using( StreamWriter writer = new StreamWriter( entry.Open() ) )
+						writer.Write( name.EndsWith( "/" ) ? "" : name );
+				}
+			}
+			return In( file );
+		}
+
+		private void Open( string file )
+		{
+			Pick( file );
+			_bench.Toolbar( "Open" );
+		}
+
 		private static string Read( Zip.ZipArchive zip, string name )
 		{
 			return new StreamReader( zip.GetEntry( name ).Open() ).ReadToEnd();
@@ -119,22 +141,21 @@ namespace ZTest.Tests
 		}
 
 		[Fact]
-		public void OpenListsAZipMadeByAnotherTool()
+		public void OpenListsAZipMadeByAnotherToolAndRefusesAnyOtherFile()
 		{
 			DateTime modified = new DateTime( 2020, 5, 17, 10, 30, 0 );
-			using( Zip.ZipArchive zip = Zip.ZipFile.Open( In( "other.zip" ), Zip.ZipArchiveMode.Create ) )
-			{
-				Zip.ZipArchiveEntry entry = zip.CreateEntry( "hello.txt" );
-				entry.LastWriteTime = modified;
-				using( StreamWriter writer = new StreamWriter( entry.Open() ) )
-					writer.Write( "hello" );
-			}
-			Pick( In( "other.zip" ) );
-			_bench.Toolbar( "Open" );
+			Open( OtherZip( "other.zip", modified, "hello.txt" ) );
 			ListViewItem item = List.Items[0];
-			Assert.Equal( new string[] { "hello.txt", "5", "7", "-40%", modified.ToString(), "3610A686", "" },
+			Assert.Equal( new string[] { "hello.txt", "9", "11", "-22.2%", modified.ToString(), "1260CEBB", "" },
 				Array.ConvertAll( new int[] { 0, 1, 2, 3, 4, 5, 6 }, delegate( int i ) { return item.SubItems[i].Text; } ) );
 			Assert.False( _bench.Get<TextBox>( "txtComment" ).Visible );
+
+			string[] message = { "" };
+			_bench.Answer( delegate( Form dialog ) { Bench.PickFile( dialog, In( "a.txt" ) ); }, Box( DialogResult.OK, message ) );
+			_bench.Toolbar( "Open" );
+			Assert.NotEqual( "", message[0] );
+			Assert.Null( _bench.Get<object>( "_archive" ) );
+			Assert.Empty( List.Items );
 		}
 
 		[Fact]
@@ -146,6 +167,17 @@ namespace ZTest.Tests
 			Assert.Equal( 100, _bench.Get<ProgressBar>( "_progressBar" ).Value );
 			using( Zip.ZipArchive zip = Zip.ZipFile.OpenRead( file ) )
 				Assert.Equal( "contents of dir/sub/d.txt", Read( zip, "sub/d.txt" ) );
+
+			// an entry of the same name is kept, and replaced only when Overwrite is checked
+			File.WriteAllText( In( "a.txt" ), "changed" );
+			foreach( bool overwrite in new bool[] { false, true } )
+			{
+				_bench.Answer( delegate( Form dialog ) { Bench.Get<CheckBox>( dialog, "chkOverwrite" ).Checked = overwrite; Adding( "", "a.txt" )( dialog ); } );
+				_bench.Toolbar( "Add" );
+				using( Zip.ZipArchive zip = Zip.ZipFile.OpenRead( file ) )
+					Assert.Equal( overwrite ? "changed" : "contents of a.txt", Read( zip, "a.txt" ) );
+			}
+			Assert.Equal( "a.txt c.txt sub/d.txt ", Names() );
 		}
 
 		[Fact]
@@ -159,6 +191,12 @@ namespace ZTest.Tests
 			Assert.Equal( "c.txt ", Names() );
 			using( Zip.ZipArchive zip = Zip.ZipFile.OpenRead( file ) )
 				Assert.Single( zip.Entries );
+
+			// a folder entry goes with its contents
+			Open( OtherZip( "folders.zip", DateTime.Now, "folder/", "folder/x.txt", "y.txt" ) );
+			Select( "folder/" );
+			_bench.Toolbar( "Remove" );
+			Assert.Equal( "y.txt ", Names() );
 		}
 
 		[Fact]
@@ -183,19 +221,11 @@ namespace ZTest.Tests
 		[Fact]
 		public void TestFindsTheDamagedEntry()
 		{
-			using( Zip.ZipArchive zip = Zip.ZipFile.Open( In( "damaged.zip" ), Zip.ZipArchiveMode.Create ) )
-			{
-				foreach( string name in new string[] { "bad.txt", "good.txt" } )
-				{
-					using( StreamWriter writer = new StreamWriter( zip.CreateEntry( name ).Open() ) )
-						writer.Write( "some text to compress, some text to compress" );
-				}
-			}
-			byte[] bytes = File.ReadAllBytes( In( "damaged.zip" ) );
-			bytes[30 + "bad.txt".Length + 5] ^= 0xFF;
-			File.WriteAllBytes( In( "damaged.zip" ), bytes );
-			Pick( In( "damaged.zip" ) );
-			_bench.Toolbar( "Open" );
+			string file = OtherZip( "damaged.zip", DateTime.Now, "bad.txt", "good.txt" );
+			byte[] bytes = File.ReadAllBytes( file );
+			bytes[30 + "bad.txt".Length + 3] ^= 0xFF;
+			File.WriteAllBytes( file, bytes );
+			Open( file );
 
 			string[] message = { "" };
 			_bench.Answer( Box( DialogResult.OK, message ) );
@@ -219,8 +249,7 @@ namespace ZTest.Tests
 			_bench.Answer( delegate( Form dialog ) { ((ZipComment)dialog).Comment = "entry note"; Bench.Close( dialog, DialogResult.OK ); } );
 			Select( "c.txt" );
 			_bench.Menu( "cmnuZipFilesComment" );
-			Pick( file );
-			_bench.Toolbar( "Open" );
+			Open( file );
 			Assert.Equal( "archive note", _bench.Get<TextBox>( "txtComment" ).Text );
 			Assert.True( _bench.Get<TextBox>( "txtComment" ).Visible );
 			Assert.Equal( "entry note", List.Items[1].SubItems[6].Text );

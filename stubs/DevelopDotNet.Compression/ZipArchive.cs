@@ -315,19 +315,20 @@ namespace DevelopDotNet.Compression
 				for( int i = 0; i < files.Count; i++ )
 				{
 					ZipEntry old = _entries.Find( names[i] );
-					if( old != null && !OverwriteExisting )
-						continue;
 					byte[] data = null;
-					if( !TryFile( delegate { data = File.ReadAllBytes( files[i] ); } ) )
-						break;
-					if( data == null )
-						continue;
-					ZipEntry entry = new ZipEntry( this, NewHeader( names[i], data, File.GetLastWriteTime( files[i] ) ), Compress( data, level ) );
-					entry.Header.CompressedSize = entry.Data.Length;
-					if( old != null )
-						_entries.List[_entries.List.IndexOf( old )] = entry;
-					else
-						_entries.List.Add( entry );
+					if( old == null || OverwriteExisting )
+					{
+						if( !TryFile( delegate { data = File.ReadAllBytes( files[i] ); } ) )
+							break;
+					}
+					if( data != null )
+					{
+						ZipEntry entry = NewEntry( names[i], data, level, File.GetLastWriteTime( files[i] ) );
+						if( old != null )
+							_entries.List[_entries.List.IndexOf( old )] = entry;
+						else
+							_entries.List.Add( entry );
+					}
 					OnProgress( i + 1, files.Count );
 				}
 			}
@@ -428,24 +429,21 @@ namespace DevelopDotNet.Compression
 				Progress( this, new ZipProgressEventArgs( done * 100f / total ) );
 		}
 
-		private static Sz.ZipEntry NewHeader( string name, byte[] data, DateTime modified )
+		private ZipEntry NewEntry( string name, byte[] data, CompressionLevel level, DateTime modified )
 		{
 			SzCrc32 crc = new SzCrc32();
 			crc.Update( data );
-			Sz.ZipEntry header = new Sz.ZipEntry( name );
-			header.DateTime = modified;
-			header.Size = data.Length;
-			header.Crc = crc.Value;
-			header.CompressionMethod = Sz.CompressionMethod.Deflated;
-			return header;
-		}
-
-		private static byte[] Compress( byte[] data, CompressionLevel level )
-		{
 			MemoryStream output = new MemoryStream();
 			using( DeflaterOutputStream deflater = new DeflaterOutputStream( output, new Deflater( (int)level, true ) ) )
 				deflater.Write( data, 0, data.Length );
-			return output.ToArray();
+			byte[] compressed = output.ToArray();
+			Sz.ZipEntry header = new Sz.ZipEntry( name );
+			header.DateTime = modified;
+			header.Size = data.Length;
+			header.CompressedSize = compressed.Length;
+			header.Crc = crc.Value;
+			header.CompressionMethod = Sz.CompressionMethod.Deflated;
+			return new ZipEntry( this, header, compressed );
 		}
 		#endregion
 	}
