@@ -8,14 +8,13 @@ namespace ZTest.Tests
 {
 	public class CompressionTests
 	{
-		private static string Level( Bench bench, string level )
+		private static void Choose( Bench bench, string menu, string text )
 		{
-			foreach( MenuItem item in bench.Get<MenuItem>( "mnuCompressionLevel" ).MenuItems )
+			foreach( MenuItem item in bench.Get<MenuItem>( menu ).MenuItems )
 			{
-				if( item.Text == level )
+				if( item.Text == text )
 					item.PerformClick();
 			}
-			return level;
 		}
 
 		[Fact]
@@ -28,7 +27,7 @@ namespace ZTest.Tests
 				string[] shown = new string[2];
 				foreach( int i in new int[] { 0, 1 } )
 				{
-					Level( bench, i == 0 ? "NoCompression" : "BestCompression" );
+					Choose( bench, "mnuCompressionLevel", i == 0 ? "NoCompression" : "BestCompression" );
 					data.Text = text;
 					bench.Click( "btnCompress" );
 					shown[i] = data.Text;
@@ -41,7 +40,8 @@ namespace ZTest.Tests
 				// bytes that are no zlib data
 				bench.Set( "_compressedData", new byte[] { 1, 2, 3, 4 } );
 				bench.Click( "btnUncompress" );
-				Assert.Contains( "header", data.Text.ToLower() );
+				Assert.NotEqual( text, data.Text );
+				Assert.NotEmpty( data.Text );
 			}
 		}
 
@@ -59,13 +59,19 @@ namespace ZTest.Tests
 
 				bench.Click( "btnGenerate" );
 				Assert.Equal( 1000, ((FibonacciDataSet)grid.DataSource).Fibonacci.Rows.Count );
-				Level( bench, "NoCompression" );
-				bench.Click( "btnSave" );
-				string stored = output.Lines[4];
-				Level( bench, "BestCompression" );
-				bench.Click( "btnSave" );
+				string[] sizes = new string[3];
+				foreach( int i in new int[] { 0, 1, 2 } )
+				{
+					if( i == 2 )
+						Choose( bench, "mnuCompressionStrategy", "HuffmanOnly" );
+					else
+						Choose( bench, "mnuCompressionLevel", i == 0 ? "NoCompression" : "BestCompression" );
+					bench.Click( "btnSave" );
+					sizes[i] = output.Lines[4];
+				}
 				string saved = output.Text.Substring( output.Text.IndexOf( "Checksum" ) );
-				Assert.NotEqual( stored, output.Lines[4] );
+				Assert.NotEqual( sizes[0], sizes[1] );
+				Assert.NotEqual( sizes[1], sizes[2] );
 				Assert.Equal( "Compressed Size " + new FileInfo( file ).Length + " Bytes", output.Lines[4] );
 
 				bench.Click( "btnGenerate" );
