@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using ICSharpCode.SharpZipLib.Zip.Compression;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using Sz = ICSharpCode.SharpZipLib.Zip;
-using SzCrc32 = ICSharpCode.SharpZipLib.Checksum.Crc32;
 
 namespace DevelopDotNet.Compression
 {
@@ -136,9 +135,7 @@ namespace DevelopDotNet.Compression
 			try
 			{
 				byte[] data = Uncompress();
-				SzCrc32 crc = new SzCrc32();
-				crc.Update( data );
-				return crc.Value == Header.Crc && data.Length == Header.Size;
+				return new CRC32().Update( data, 0, data.Length ) == Header.Crc && data.Length == Header.Size;
 			}
 			catch( Exception )
 			{
@@ -431,8 +428,6 @@ namespace DevelopDotNet.Compression
 
 		private ZipEntry NewEntry( string name, byte[] data, CompressionLevel level, DateTime modified )
 		{
-			SzCrc32 crc = new SzCrc32();
-			crc.Update( data );
 			MemoryStream output = new MemoryStream();
 			using( DeflaterOutputStream deflater = new DeflaterOutputStream( output, new Deflater( (int)level, true ) ) )
 				deflater.Write( data, 0, data.Length );
@@ -441,7 +436,7 @@ namespace DevelopDotNet.Compression
 			header.DateTime = modified;
 			header.Size = data.Length;
 			header.CompressedSize = compressed.Length;
-			header.Crc = crc.Value;
+			header.Crc = new CRC32().Update( data, 0, data.Length );
 			header.CompressionMethod = Sz.CompressionMethod.Deflated;
 			return new ZipEntry( this, header, compressed );
 		}
