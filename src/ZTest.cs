@@ -144,6 +144,12 @@ namespace ZTest
 		{
 			if( disposing )
 			{
+				if( _archive != null )
+				{
+					NeedSave();
+					_archive.Dispose();
+					_archive = null;
+				}
 				if( components != null )
 					components.Dispose();
 			}

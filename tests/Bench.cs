@@ -135,8 +135,8 @@ namespace ZTest.Tests
 
 		public void Dispose()
 		{
-			_timer.Stop();
 			Form.Dispose();
+			_timer.Stop();
 			Assert.Empty( _errors );
 			Assert.Equal( _steps.Length, _next );
 		}

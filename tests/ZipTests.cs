@@ -117,7 +117,7 @@ namespace ZTest.Tests
 		}
 
 		[Fact]
-		public void NewMakesAFileAndAMemoryZipIsSavedOnTheNextNew()
+		public void NewMakesAFileAndAMemoryZipIsSavedOnTheNextNewAndOnClosing()
 		{
 			Pick( In( "new.zip" ) );
 			_bench.Toolbar( "New" );
@@ -138,6 +138,16 @@ namespace ZTest.Tests
 			_bench.Answer( Box( DialogResult.No, message ), delegate( Form dialog ) { Bench.PickFile( dialog, In( "memory.zip" ) ); } );
 			_bench.Toolbar( "Open" );
 			Assert.Equal( "a.txt ", Names() );
+
+			// closing the form offers to save a memory zip, and closes the archive
+			_bench.Toolbar( "New" );
+			Add( "", "a.txt" );
+			DevelopDotNet.Compression.ZipArchive archive = _bench.Get<DevelopDotNet.Compression.ZipArchive>( "_archive" );
+			_bench.Answer( Box( DialogResult.Yes, message ), delegate( Form dialog ) { Bench.PickFile( dialog, In( "exit.zip" ) ); } );
+			_bench.Menu( "mnuFileExit" );
+			Assert.False( archive.ArchiveStream.CanRead );
+			using( Zip.ZipArchive zip = Zip.ZipFile.OpenRead( In( "exit.zip" ) ) )
+				Assert.Equal( "contents of a.txt", Read( zip, "a.txt" ) );
 		}
 
 		[Fact]
