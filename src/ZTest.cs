@@ -19,7 +19,7 @@ namespace ZTest
 		double _FN2 = 0;
 		ZipArchive _archive;
 		int _totalFilesFound = 0;
-		bool _isMmoryZip = false;
+		bool _isMemoryZip = false;
 		
 		MenuItem mnuCompressionStrategy;
 		MenuItem mnuStrategy;
@@ -1183,7 +1183,7 @@ namespace ZTest
 			ZipArchive archive = null;
 			try
 			{
-				if(_isMmoryZip)
+				if(_isMemoryZip)
 				{
 					MemoryStream ms = new MemoryStream();
 					archive = new ZipArchive(ms);
@@ -1538,7 +1538,7 @@ namespace ZTest
 		{
 			MenuItem item = sender as MenuItem;
 			// This toggles the check mark. The flag is read only by the next New.
-			_isMmoryZip = item.Checked = !item.Checked;
+			_isMemoryZip = item.Checked = !item.Checked;
 		}
 		#endregion
 	}
