@@ -1016,13 +1016,13 @@ namespace ZTest
 			string s = txtData.Text;
 			// The same UTF7 encoding is used in both directions. The compressed bytes are only
 			// shown as text.
-			System.Text.Encoding ascii = System.Text.Encoding.UTF7;
+			System.Text.Encoding encoding = System.Text.Encoding.UTF7;
 			try
 			{
-				Byte[] bytesIn = ascii.GetBytes(s);
+				Byte[] bytesIn = encoding.GetBytes(s);
 				_compressedData = ZCompressor.Compress( bytesIn,
 					(CompressionLevel)Enum.Parse(typeof(CompressionLevel), mnuLevel.Text) );
-				txtData.Text = ascii.GetString(_compressedData);
+				txtData.Text = encoding.GetString(_compressedData);
 			}
 			catch(ZException ex)
 			{
@@ -1037,11 +1037,11 @@ namespace ZTest
 
 			try
 			{
-				System.Text.Encoding ascii = System.Text.Encoding.UTF7;
+				System.Text.Encoding encoding = System.Text.Encoding.UTF7;
 				// Uncompress works from the stored _compressedData, not from the text box, so
 				// editing the shown text has no effect on the result.
 				Byte[] bytesOut = ZCompressor.Uncompress( _compressedData );				
-				txtData.Text = ascii.GetString(bytesOut);
+				txtData.Text = encoding.GetString(bytesOut);
 			}
 			catch(ZException ex)
 			{
