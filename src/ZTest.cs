@@ -1073,7 +1073,7 @@ namespace ZTest
 		private long DoChecksum( string sFile, IChecksum chk)
 		{
 			FileStream stream = null;
-			uint Adler = 0;
+			uint checksum = 0;
 			try
 			{
 				byte[] buffer = new byte[32768];
@@ -1081,11 +1081,11 @@ namespace ZTest
 
 				// The file is read in 32768 byte blocks until Read returns 0. An empty file leaves
 				// the checksum at its initial value.
-				int bytesRead = stream.Read( buffer, 0, 32768 );
+				int bytesRead = stream.Read( buffer, 0, buffer.Length );
 				while(bytesRead > 0)
 				{
-					Adler = chk.Update( buffer, 0, bytesRead );
-					bytesRead = stream.Read( buffer, 0, 32768 );
+					checksum = chk.Update( buffer, 0, bytesRead );
+					bytesRead = stream.Read( buffer, 0, buffer.Length );
 				}
 			}
 			catch(Exception ex)
@@ -1101,7 +1101,7 @@ namespace ZTest
 				if(stream != null)
 					stream.Close();
 			}
-			return Adler;
+			return checksum;
 		}
 		#endregion
 
