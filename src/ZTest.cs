@@ -992,7 +992,7 @@ namespace ZTest
 		/// </summary>
 		private double Fibonacci( double n )
 		{
-			if(n < 1) // fibonacci (0) is undefinded here
+			if(n < 1) // fibonacci (0) is undefined here
 				return 0;
 
 			if(n == 1 || n == 2)
